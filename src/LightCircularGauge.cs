@@ -22,15 +22,7 @@ namespace ELRINOR
                 float target = value % 360;
                 if (target < 0) target += 360;
 
-                float delta = target - _baseAngle;
-                // Picks the shortest turn: going from 350 to 10 gives delta -340, which becomes
-                // +20.
-                if (Math.Abs(delta) > 180)
-                    delta += (delta > 0) ? -360 : 360;
-
-                // This is the unwrapped drawing angle and may grow past 360 or below 0; only
-                // _baseAngle stays in 0–360.
-                _continuousAngle += delta;
+                // Only the target is set here; OnIdle turns the drawn angle toward it.
                 _baseAngle = target;
                 CenterText = ((int)_baseAngle).ToString();
 
@@ -65,6 +57,8 @@ namespace ELRINOR
         public float IndicatorSize { get; set; } = 0.05f;
 
         private float _baseAngle = 0;
+        // This is the unwrapped drawing angle and may grow past 360 or below 0; only
+        // _baseAngle stays in 0–360.
         private float _continuousAngle = 0;
         private string _centerText = "0";
 

@@ -57,6 +57,27 @@ public class LightCircularGaugeTests
     }
 
     [Fact]
+    public void ValueGlidesAlongTheShorterTurnAndThenStopsRepainting()
+    {
+        using (var gauge = new LightCircularGauge { Size = new Size(200, 200) })
+        {
+            int repaints = 0;
+            gauge.CreateControl();
+            gauge.Invalidated += (s, e) => repaints++;
+            gauge.Value = 350;
+            Idle(60);
+            gauge.Value = 10;
+            Idle(1);
+            Assert.True(Near(At(Draw(gauge), 355, 0.45f), gauge.IndicatorColor));
+            Idle(13);
+            Assert.True(Near(At(Draw(gauge), 10, 0.45f), gauge.IndicatorColor));
+            repaints = 0;
+            Idle(1);
+            Assert.Equal(0, repaints);
+        }
+    }
+
+    [Fact]
     public void CenterTextShowsAnyTextUntilTheNextValue()
     {
         using (var gauge = new LightCircularGauge { Size = new Size(200, 200) })
