@@ -132,6 +132,14 @@ namespace ELRINOR
             }
         }
 
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            // A recreated handle subscribes again; removing first keeps one subscription.
+            Application.Idle -= OnIdle;
+            Application.Idle += OnIdle;
+            base.OnHandleCreated(e);
+        }
+
         protected override void OnHandleDestroyed(EventArgs e)
         {
             // Application.Idle is static and would keep this control alive without unsubscribing.

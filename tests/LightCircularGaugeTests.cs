@@ -74,6 +74,15 @@ public class LightCircularGaugeTests
             repaints = 0;
             Idle(1);
             Assert.Equal(0, repaints);
+            using (var form = new Form())
+            {
+                form.Controls.Add(gauge);
+                form.Show();
+                form.ShowInTaskbar = false; // recreates the handles
+                gauge.Value = 90;
+                Idle(60);
+                Assert.True(Near(At(Draw(gauge), 90, 0.45f), gauge.IndicatorColor));
+            }
         }
     }
 
