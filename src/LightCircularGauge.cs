@@ -146,5 +146,12 @@ namespace ELRINOR
             Application.Idle -= OnIdle;
             base.OnHandleDestroyed(e);
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            // A control disposed without ever getting a handle never reaches OnHandleDestroyed.
+            Application.Idle -= OnIdle;
+            base.Dispose(disposing);
+        }
     }
 }
