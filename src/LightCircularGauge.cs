@@ -42,25 +42,30 @@ namespace ELRINOR
         }
 
         [Category("Appearance")]
-        public Color RingColor { get; set; } = Color.FromArgb(220, 220, 220);
+        public Color RingColor { get => _ringColor; set { _ringColor = value; Invalidate(); } }
 
         [Category("Appearance")]
-        public Color IndicatorColor { get; set; } = Color.DodgerBlue;
+        public Color IndicatorColor { get => _indicatorColor; set { _indicatorColor = value; Invalidate(); } }
 
         [Category("Appearance")]
-        public Color TextColor { get; set; } = Color.FromArgb(240, 80, 80);
+        public Color TextColor { get => _textColor; set { _textColor = value; Invalidate(); } }
 
         [Category("Appearance")]
-        public float RingThickness { get; set; } = 0.08f;
+        public float RingThickness { get => _ringThickness; set { _ringThickness = value; Invalidate(); } }
 
         [Category("Appearance")]
-        public float IndicatorSize { get; set; } = 0.05f;
+        public float IndicatorSize { get => _indicatorSize; set { _indicatorSize = value; Invalidate(); } }
 
         private float _baseAngle = 0;
         // This is the unwrapped drawing angle and may grow past 360 or below 0; only
         // _baseAngle stays in 0–360.
         private float _continuousAngle = 0;
         private string _centerText = "0";
+        private Color _ringColor = Color.FromArgb(220, 220, 220);
+        private Color _indicatorColor = Color.DodgerBlue;
+        private Color _textColor = Color.FromArgb(240, 80, 80);
+        private float _ringThickness = 0.08f;
+        private float _indicatorSize = 0.05f;
 
         public LightCircularGauge()
         {
